@@ -158,7 +158,7 @@ namespace HPAppUpdate
             {
 
                 ToastArguments args = ToastArguments.Parse(ToastArgs.Argument);
-                string userInput = ToastArgs.UserInput;
+                var userInput = ToastArgs.UserInput;
                 if (args["action"] == "yes")
                 {
                     log.Info("Installing myHP");
