@@ -33,14 +33,14 @@ namespace Microsoft.Toolkit.Uwp.Notifications
             foreach (string pair in toastArgumentsStr.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] parts = pair.Split(new[] { '=' }, 2);
-                arguments[Uri.UnescapeDataString(parts[0])] = parts.Length > 1 ? Uri.UnescapeDataString(parts[1]) : null;
+                arguments[parts[0]] = parts[1];
             }
             return arguments;
         }
 
         public override string ToString()
         {
-            return string.Join(";", this.Select(pair => Uri.EscapeDataString(pair.Key) + "=" + Uri.EscapeDataString(pair.Value)));
+            return string.Join(";", this.Select(pair => pair.Key + "=" + pair.Value));
         }
     }
 

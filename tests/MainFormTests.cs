@@ -16,7 +16,6 @@ namespace HPAppUpdate.Tests
     {
         private static readonly string Here = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string LogFile = Path.Combine(Here, "HPAppUpdate.log");
-        private const string OldPackage = "packages/AD2F1837.HPJumpStart_v10z8vjag6ke6";
 
         private static string NewMachine()
         {
@@ -63,6 +62,7 @@ namespace HPAppUpdate.Tests
             Assert.Equal(new[] { "HPAppHelperCap.cs", "HPAppHelperCap.exe" }, Files(machine).Select(Path.GetFileName));
             Assert.Equal(3, log.Split(new[] { "ExitCode: 0" }, StringSplitOptions.None).Length - 1);
             Assert.Contains("Removed package AD2F1837.HPJumpStart_1.0.0.0_x64__v10z8vjag6ke6", log);
+            Assert.Contains("Fusion is missing, exiting", log);
         }
 
         [Fact]
@@ -70,7 +70,7 @@ namespace HPAppUpdate.Tests
         {
             string machine = NewMachine();
             File.Delete(Path.Combine(machine, "tasks/HPJumpStartLaunch"));
-            File.Delete(Path.Combine(machine, OldPackage));
+            File.Delete(Path.Combine(machine, "packages/AD2F1837.HPJumpStart_v10z8vjag6ke6"));
             File.Delete(Path.Combine(machine, "services/HPAppHelperCap"));
             string log = Run("remove");
             Assert.Contains("ExitCode: 1", log);
@@ -79,13 +79,10 @@ namespace HPAppUpdate.Tests
         }
 
         [Fact]
-        public void ExitsWithoutToastUnlessTheHelperIsSupportedAndTheAppAbsent()
+        public void ExitsWithoutToastForAnOlderHelperOrAnInstalledApp()
         {
+            // A missing helper is the path of RemoveDeletesTheTaskTheProductsAndThePackage.
             string machine = NewMachine();
-            File.Delete(Path.Combine(machine, "services/HPAppHelperCap"));
-            Assert.Contains("Fusion is missing, exiting", Run("remove"));
-
-            machine = NewMachine();
             File.WriteAllText(Path.Combine(machine, "services/HPAppHelperCap"), $"\"{Path.Combine(Here, "HPAppUpdate.exe")}\"");
             Assert.Contains("or unsupported fusion, exiting, fusion version:1.0.0.0", Run("remove"));
 
