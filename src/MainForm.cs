@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Management;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Windows.Management.Deployment;
 using Windows.System.UserProfile;
@@ -44,7 +45,11 @@ namespace HPAppUpdate
             {
                 try
                 {
-                    UninstallApps(null, null);
+                    UninstallApps(null, null).ContinueWith(task =>
+                    {
+                        log.Error(task.Exception.InnerException);
+                        Environment.Exit(1);
+                    }, TaskContinuationOptions.OnlyOnFaulted);
                 }
 #pragma warning disable CS0168 // Variable is declared but never used
                 catch (Exception exp)
@@ -142,7 +147,7 @@ namespace HPAppUpdate
         /// <summary>
         /// Uninstall jumpstart, reqired for OMEN jumpstart switch
         /// </summary>
-        private async void UninstallApps(object sender, EventArgs e)
+        private async Task UninstallApps(object sender, EventArgs e)
         {
             MYHP_URL = Settings1.Default.MYHP_URL;
             FUSION_MIN_VERSION_FOR_MYHP = Settings1.Default.FUSION_MIN_VERSION_FOR_MYHP;

@@ -30,7 +30,7 @@ namespace HPAppUpdate.Tests
             return Directory.GetFiles(machine, "*", SearchOption.AllDirectories).OrderBy(f => f).ToArray();
         }
 
-        private static string Run(string args, Action whileRunning = null)
+        private static string Run(string args, Action whileRunning = null, int exitCode = 0)
         {
             File.Delete(LogFile);
             var info = new ProcessStartInfo("mono", $"HPAppUpdate.exe {args}") { UseShellExecute = false, WorkingDirectory = Here };
@@ -39,7 +39,7 @@ namespace HPAppUpdate.Tests
             {
                 whileRunning?.Invoke();
                 Assert.True(process.WaitForExit(60000), "the program did not exit");
-                Assert.Equal(0, process.ExitCode);
+                Assert.Equal(exitCode, process.ExitCode);
             }
             return File.ReadAllText(LogFile);
         }
@@ -79,7 +79,7 @@ namespace HPAppUpdate.Tests
         }
 
         [Fact]
-        public void ExitsWithoutToastForAnOlderHelperOrAnInstalledApp()
+        public void ExitsWithoutToastForAnOlderHelperAnInstalledAppOrAnError()
         {
             // A missing helper is the path of RemoveDeletesTheTaskTheProductsAndThePackage.
             string machine = NewMachine();
@@ -89,6 +89,18 @@ namespace HPAppUpdate.Tests
             machine = NewMachine();
             File.WriteAllText(Path.Combine(machine, "packages/AD2F1837.myHP_v10z8vjag6ke6"), "AD2F1837.myHP_2.0.0.0_x64__v10z8vjag6ke6");
             Assert.Contains("myHP App is already installed:AD2F1837.myHP_2.0.0.0_x64__v10z8vjag6ke6", Run("remove"));
+
+            NewMachine();
+            string translations = Path.Combine(Here, "translations");
+            Directory.Move(translations, translations + ".moved");
+            try
+            {
+                Assert.Contains("ERROR System.IO.DirectoryNotFoundException", Run("remove", exitCode: 1));
+            }
+            finally
+            {
+                Directory.Move(translations + ".moved", translations);
+            }
         }
 
         [Theory]
