@@ -163,7 +163,6 @@ namespace HPAppUpdate
             {
 
                 ToastArguments args = ToastArguments.Parse(ToastArgs.Argument);
-                var userInput = ToastArgs.UserInput;
                 if (args["action"] == "yes")
                 {
                     log.Info("Installing myHP");

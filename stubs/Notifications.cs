@@ -5,14 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Windows.Foundation.Collections;
 
 namespace Microsoft.Toolkit.Uwp.Notifications
 {
     public class ToastActivatedEventArgs
     {
         public string Argument { get; internal set; }
-        public ValueSet UserInput { get; } = new ValueSet();
     }
 
     public static class ToastNotificationManagerCompat

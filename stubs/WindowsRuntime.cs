@@ -55,10 +55,3 @@ namespace Windows.System.UserProfile
         public static IReadOnlyList<string> Languages => new[] { global::System.Globalization.CultureInfo.CurrentUICulture.Name };
     }
 }
-
-namespace Windows.Foundation.Collections
-{
-    public class ValueSet : Dictionary<string, object>
-    {
-    }
-}
