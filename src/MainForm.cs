@@ -133,13 +133,11 @@ namespace HPAppUpdate
                 RedirectStandardOutput = true
             });
             process.WaitForExit();
-            int exitCode;
             string output = process.StandardOutput.ReadToEnd();
             string error = process.StandardError.ReadToEnd();
-            exitCode = process.ExitCode;
             log.Info($"output>>{(string.IsNullOrEmpty(output) ? "(none)" : output)}");
             log.Error($"error>>{(string.IsNullOrEmpty(error) ? "(none)" : error)}");
-            log.Info($"ExitCode: {exitCode}");
+            log.Info($"ExitCode: {process.ExitCode}");
             process.Close();
         }
         #endregion execute processes
