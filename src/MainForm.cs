@@ -202,10 +202,10 @@ namespace HPAppUpdate
                 {
                     log.Info("Found supported Fusion for myHP, minVersion:" + FUSION_MIN_VERSION_FOR_MYHP);
                     new ToastContentBuilder()
-                        .AddText(GeLocalizedMessage("title"))
-                        .AddText(GeLocalizedMessage("message"))
-                        .AddButton(new ToastButton().SetContent(GeLocalizedMessage("yes")).AddArgument("action", "yes").SetBackgroundActivation())
-                        .AddButton(new ToastButton().SetContent(GeLocalizedMessage("no")).AddArgument("action", "no").SetBackgroundActivation())
+                        .AddText(GetLocalizedMessage("title"))
+                        .AddText(GetLocalizedMessage("message"))
+                        .AddButton(new ToastButton().SetContent(GetLocalizedMessage("yes")).AddArgument("action", "yes").SetBackgroundActivation())
+                        .AddButton(new ToastButton().SetContent(GetLocalizedMessage("no")).AddArgument("action", "no").SetBackgroundActivation())
                         .Show();
                 }
                 else
@@ -240,7 +240,7 @@ namespace HPAppUpdate
         /// </summary>
         /// <param name="key">"title", "message", "yes", "no"</param>
         /// <returns></returns>
-        private string GeLocalizedMessage(string key)
+        private string GetLocalizedMessage(string key)
         {
             // Read JSON Translation
             JToken token = null;
