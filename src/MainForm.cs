@@ -194,11 +194,11 @@ namespace HPAppUpdate
             if (version != null)
             {
                 log.Info("Found fusion version: " + version.ToString());
-                Windows.ApplicationModel.Package package2 = pm.FindPackagesForUser("", "AD2F1837.myHP_v10z8vjag6ke6").FirstOrDefault();
+                Windows.ApplicationModel.Package myHPPackage = pm.FindPackagesForUser("", "AD2F1837.myHP_v10z8vjag6ke6").FirstOrDefault();
                 // Version compares field by field, and an omitted field counts as lower than zero.
                 // So an installed 1.40.2695.0 meets the default minimum 1.40.2695, while
                 // 1.40.2694.9 does not. A minimum setting that fails to parse throws here.
-                if (package2 == null && version != null && version >= new Version(FUSION_MIN_VERSION_FOR_MYHP))
+                if (myHPPackage == null && version != null && version >= new Version(FUSION_MIN_VERSION_FOR_MYHP))
                 {
                     log.Info("Found supported Fusion for myHP, minVersion:" + FUSION_MIN_VERSION_FOR_MYHP);
                     new ToastContentBuilder()
@@ -210,7 +210,7 @@ namespace HPAppUpdate
                 }
                 else
                 {
-                    log.Info("myHP App is already installed:" + package2?.Id.FullName + " or unsupported fusion, exiting, fusion version:" + version?.ToString() + ", minVersion:" + FUSION_MIN_VERSION_FOR_MYHP);
+                    log.Info("myHP App is already installed:" + myHPPackage?.Id.FullName + " or unsupported fusion, exiting, fusion version:" + version?.ToString() + ", minVersion:" + FUSION_MIN_VERSION_FOR_MYHP);
                     Environment.Exit(0);
                 }
 
