@@ -51,18 +51,14 @@ namespace HPAppUpdate
                         Environment.Exit(1);
                     }, TaskContinuationOptions.OnlyOnFaulted);
                 }
-#pragma warning disable CS0168 // Variable is declared but never used
                 catch (Exception exp)
-#pragma warning restore CS0168 // Variable is declared but never used
                 {
                     // A failing log call is swallowed so the constructor never throws from here.
                     try
                     {
                         log.Error(exp);
                     }
-#pragma warning disable CS0168 // Variable is declared but never used
                     catch
-#pragma warning restore CS0168 // Variable is declared but never used
                     {
                     }
                 }
